@@ -9,8 +9,7 @@ namespace LANNOTRA
         /// <summary>
         /// Maps a command name from the supported-command list to the request text stored in p.cmd.
         /// It returns true when the name matched a known family. The Modbus read and write helpers
-        /// may send nothing yet and only fill p. READ_GPS builds its command but leaves the return
-        /// value false.
+        /// may send nothing yet and only fill p.
         /// </summary>
         public static bool GetCmdByName(CIO io, ref CmdDebug p)
         {
@@ -146,7 +145,7 @@ namespace LANNOTRA
                 }
             }
             // Read DI
-            else if (p.cmdName == "Read DI")
+            else if (p.cmdName == "READ_DI")
             {
                 retval = true;
                 ReadDICmd(io, ref p);
@@ -259,6 +258,7 @@ namespace LANNOTRA
             }
             else if (p.cmdName == "READ_GPS")
             {
+                retval = true;
                 Get_GPS_DataCmd(io, ref p);
             }
             
@@ -1045,24 +1045,14 @@ namespace LANNOTRA
                     if (io.module.diCh > 0)
                     {
                         serviceList.Add("DI");
-                        // p is created with an empty name. GetCmdByName only reaches its first
-                        // prefix test on this name, and Substring(0, 4) on an empty string throws
-                        // ArgumentOutOfRangeException.
                         ServiceCmd srvObj = new ServiceCmd();
-                        CmdDebug p = new CmdDebug("");
+                        CmdDebug p = new CmdDebug("READ_DI");
                         if (GetCmdByName(io, ref p) == true)
                         {
                             srvObj.readCmd = p.cmd;
                             srvObj.readRegCount = io.module.diCh;
                             srvObj.readRegDataSize = 1;
                             srvObj.readRegType = 1;
-                            for (i = 0; i < io.module.diCh; i++)
-                            {
-                                MemoryReg regObj = new MemoryReg("DI " + i.ToString());
-                                regObj.regType = RegType.Discrete_Input;
-                                regObj.RegCount = 1;
-                                DiscretRegs.Add(regObj);
-                            }
                         }
                         serviceList.Add("DI High Latch");
                         serviceList.Add("DI Low Latch");
@@ -1088,11 +1078,10 @@ namespace LANNOTRA
                             regObj.RegCount = 1;
                             CoilRegs.Add(regObj);
 
-                            // The counter register built here is replaced by the clear register
-                            // before being added. Only the clear coil reaches a table.
                             regObj = new MemoryReg("DI Counter " + i.ToString());
                             regObj.regType = RegType.Holding;
                             regObj.RegCount = 2;
+                            HoldRegs.Add(regObj);
                             regObj = new MemoryReg("Clear DI Counter " + i.ToString());
                             regObj.regType = RegType.Coil;
                             regObj.RegCount = 1;
@@ -1263,7 +1252,7 @@ namespace LANNOTRA
                 {
                     // The ASCII mask width follows the channel count. Up to 8 channels use 2 hex
                     // digits. 9 to 15 use 4, except the special 7018Z, which uses 3. Exactly 16
-                    // uses 4, and more than 16 uses 6. For example, aiCh 20 gives "$015FFFFF" at
+                    // uses 4, and more than 16 uses 6. For example, aiCh 20 gives "$0150FFFFF" at
                     // address 1.
                     if (io.module.aiCh > 8 && io.module.aiCh < 16)
                     {
@@ -1412,9 +1401,8 @@ namespace LANNOTRA
             }
             else
             {
-                // chIndex -1 cast to ushort becomes 65535, so single-channel modules read register
-                // 65535 over Modbus.
-                ModUtil.toModReadRegistersCmd(io, ref p, 4, (ushort)chIndex, 1);
+                // chIndex -1, a single-channel module, reads the first register.
+                ModUtil.toModReadRegistersCmd(io, ref p, 4, (ushort)Math.Max(chIndex, (short)0), 1);
             }
         }
 
@@ -2153,7 +2141,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    regAddress = (ushort)chIndex;
+                    regAddress = (ushort)Math.Max(chIndex, (short)0);
                 }
                 // Modbus writes value×1000 as a signed 16-bit integer, so 5.25 V becomes 5250.
                 // Values beyond ±32.767 overflow the short. 7016 IDs write register 32, and others
@@ -2468,8 +2456,7 @@ namespace LANNOTRA
                 }
                 else
                 {
-                    // chIndex -1 gives address 63.
-                    regAddress = (ushort)(64 + chIndex);
+                    regAddress = (ushort)(64 + Math.Max(chIndex, (short)0));
                 }
                 ModUtil.toModReadRegistersCmd(io, ref p, 3, regAddress, 1);
             }
@@ -3241,7 +3228,6 @@ namespace LANNOTRA
                                     rec = "!0120000";
                                 retVal = (int)ErrorCode.NoError;
                             }
-                            retVal = (int)ErrorCode.NoError;
                         }
                     }
                     if (!io.isOffline)
