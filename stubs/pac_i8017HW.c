@@ -1,5 +1,5 @@
 /* Stand-in for the pac_i8017HW.dll card driver, which these machines lack: a plain simulation of
- * an 8-slot controller's I-8017HW analog input cards, with the entry points that pac8017HW wraps.
+ * an 8-slot controller's analog input cards, with the entry points that pac8017HW wraps.
  * Built by gcc into a shared object named pac_i8017HW.dll. */
 #include <string.h>
 

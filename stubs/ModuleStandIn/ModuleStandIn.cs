@@ -38,6 +38,10 @@ namespace StandIn
         /// The status is holdings[linearModeReg], as over Modbus.
         /// </summary>
         public float[,] linearMap = new float[16, 4];
+        /// <summary>
+        /// How many requests for this module came in.
+        /// </summary>
+        public int requests = 0;
         bool hasAI;
         TcpListener listener;
 
@@ -159,10 +163,10 @@ namespace StandIn
             frame.WriteByte((byte)ReadByte(stream));
             int function = ReadByte(stream);
             frame.WriteByte((byte)function);
-            int rest = (function >= 1 && function <= 6) ? 6 : (function == 15 || function == 16) ? 5 : 0;
+            int rest = (function >= 1 && function <= 6) ? 6 : (function == 15 || function == 16) ? 4 : 0;
             for (int i = 0; i < rest; i++)
                 frame.WriteByte((byte)ReadByte(stream));
-            if (rest == 5)
+            if (rest == 4)
             {
                 int byteCount = ReadByte(stream);
                 frame.WriteByte((byte)byteCount);
@@ -183,6 +187,7 @@ namespace StandIn
             int aa;
             if (request.Length < 3 || !int.TryParse(request.Substring(1, 2), NumberStyles.HexNumber, null, out aa) || aa != address)
                 return null;
+            requests++;
             string head = string.Format("!{0:X2}", address);
             string body = request.Substring(3);
             string answer = string.Format("?{0:X2}", address);
@@ -200,7 +205,7 @@ namespace StandIn
             }
             else if (body == "DI")
                 answer = head + (hasAI ? alarmMode.ToString() : "") + string.Format("{0:X2}{1:X2}", outputs, inputBits);
-            else if (body.StartsWith("RAO"))
+            else if (hasAI && body.StartsWith("RAO"))
             {
                 int ch = body.Length > 3 ? Convert.ToInt32(body.Substring(3), 16) : 0;
                 answer = head + string.Format("{0:X4}", holdings[alarmReg + ch]);
@@ -237,6 +242,7 @@ namespace StandIn
             int len = request.Length;
             if (len < 4 || IOAPI.CRC16(request, len) != 0 || request[0] != address)
                 return null;
+            requests++;
             int function = request[1];
             int first = (len >= 8) ? (request[2] << 8) | request[3] : 0;
             int count = (len >= 8) ? (request[4] << 8) | request[5] : 0;
