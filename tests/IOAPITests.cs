@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using LANNOTRA;
 using StandIn;
 using Xunit;
@@ -75,6 +76,34 @@ namespace Tests
             closed.Stop();
             Assert.Equal((short)ErrorCode.TimeOut, IOAPI.doDCONCmd(io, null, ref rLen, "$01M", ref rec, ref rTimes));
             Assert.Equal((short)ErrorCode.TimeOut, IOAPI.doModbusCmd(io, null, 2, new byte[] { 1, 0x46 }, ref rLen, rBuff, ref rTimes));
+        }
+
+        [Fact]
+        public void RequestsCarryTheirCRCAndAReplyWithAWrongOneIsNotTaken()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            byte[] request = new byte[8];
+            listener.Start();
+            Thread module = new Thread(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    client.GetStream().Read(request, 0, 8);
+                    client.GetStream().Write(new byte[] { 1, 1, 1, 9, 0x51, 0x8f }, 0, 6);
+                    Thread.Sleep(200);
+                }
+            });
+            module.Start();
+            CIO io = new CIO();
+            io.isRemote = true;
+            io.remoteHost = "127.0.0.1";
+            io.remotePort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            short rLen = 0, rTimes = 0;
+            byte[] cmd = { 1, 1, 0, 0, 0, 4 };
+            Assert.Equal((short)ErrorCode.CRCError, IOAPI.doModbusCmd(io, null, 6, cmd, ref rLen, new byte[256], ref rTimes));
+            module.Join();
+            listener.Stop();
+            Assert.Equal(new byte[] { 1, 1, 0, 0, 0, 4, 0x3d, 0xc9 }, request);
         }
 
         [Fact]

@@ -64,7 +64,7 @@ namespace Tests
             module.Stop();
 
             module = Module("87016", true, 0, new float[] { -5000, 5000, 0, 1000, -100, 100, -20, 20 });
-            CIO io = IOAPITests.Remote(module, 1);
+            CIO io = IOAPITests.Remote(module, 3);
             using (Open(io, new byte[] { 1, 1 }, out panel))
             {
                 Assert.False(Field<CheckBox>(panel, "ckLinearMap").Checked);
