@@ -1,7 +1,8 @@
 // Stand-in for an I/O module on a serial line reached through a serial-to-TCP server, which these
 // machines lack. It listens on 127.0.0.1 and answers as one module, in ASCII or Modbus RTU, from
 // the state it keeps. Start: ModuleStandIn.exe port modelID address ascii|modbus [do=HEX] [di=HEX]
-// [mode=N] [type=HEX]
+// [mode=N] [type=HEX]. A model with AI channels answers "@AADI" with its alarm mode digit, DO byte
+// and DI byte, another model with its DO byte and DI byte.
 using System;
 using System.Globalization;
 using System.IO;
