@@ -99,6 +99,17 @@ namespace LANNOTRA
         }
 
         /// <summary>
+        /// Offline: stores the set request p.cmd under name, or gives the request stored there.
+        /// </summary>
+        static string KeepOffline(CIO io, CmdDebug p, string name, bool write)
+        {
+            int offset = -1;
+            if (write)
+                return OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offset, name, p.cmd);
+            return OffLineIO.SearchOfflineCmd(io, name);
+        }
+
+        /// <summary>
         /// Sends p.cmd and gives the reply's text after "!AA". Offline, a set request is stored
         /// under name, and a read gives the text that follows the read request in the stored one.
         /// </summary>
@@ -109,13 +120,9 @@ namespace LANNOTRA
             string rec = string.Empty;
             if (io.isOffline)
             {
-                int offset = -1;
+                string stored = KeepOffline(io, p, name, write);
                 if (write)
-                {
-                    OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offset, name, p.cmd);
                     return (short)ErrorCode.NoError;
-                }
-                string stored = OffLineIO.SearchOfflineCmd(io, name);
                 if (!stored.StartsWith(p.cmd))
                     return (short)ErrorCode.NoSupportThisCommand;
                 data = stored.Substring(p.cmd.Length);
@@ -142,13 +149,9 @@ namespace LANNOTRA
             int first = 3;
             if (io.isOffline)
             {
-                int offset = -1;
+                string stored = KeepOffline(io, p, name, write);
                 if (write)
-                {
-                    OffLineIO.UpdateCmd(io, io.netAddress, io.slotLocate, ref offset, name, p.cmd);
                     return (short)ErrorCode.NoError;
-                }
-                string stored = OffLineIO.SearchOfflineCmd(io, name);
                 if (stored == string.Empty)
                     return (short)ErrorCode.NoSupportThisCommand;
                 rBuff = Protocol.ModbusStrToByte(stored);
