@@ -2,7 +2,8 @@
 // machines lack. It listens on 127.0.0.1 and answers as one module, in ASCII or Modbus RTU, from
 // the state it keeps. Start: ModuleStandIn.exe port modelID address ascii|modbus [do=HEX] [di=HEX]
 // [mode=N] [type=HEX]. A model with AI channels answers "@AADI" with its alarm mode digit, DO byte
-// and DI byte, another model with its DO byte and DI byte.
+// and DI byte, another model with its DO byte and DI byte. Over Modbus it answers functions 1 to 6,
+// 15 and 16, and function 0x46 sub-function 0x00 (the module's name) with its model ID.
 using System;
 using System.Globalization;
 using System.IO;
@@ -251,7 +252,14 @@ namespace StandIn
             reply.Write(request, 0, 2);
             if (function == 5 || function == 6)
                 count = 1;
-            if (function < 1 || (function > 6 && function != 15 && function != 16) || len < 8)
+            if (function == 0x46 && request[2] == 0)
+            {
+                // The module's name: sub-function 0x00, then the model ID as ASCII characters.
+                reply.WriteByte(0);
+                byte[] name = Encoding.ASCII.GetBytes(modelID);
+                reply.Write(name, 0, name.Length);
+            }
+            else if (function < 1 || (function > 6 && function != 15 && function != 16) || len < 8)
             {
                 reply.SetLength(0);
                 reply.WriteByte(request[0]);
