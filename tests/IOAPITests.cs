@@ -48,7 +48,7 @@ namespace Tests
             Assert.Equal(6, rLen);
 
             // A function that the module lacks gets an exception reply.
-            p = new CmdDebug("GET_MODULE_NAME");
+            p = new CmdDebug("GET_MODULE_FIRMWARE");
             CmdParser.GetCmdByName(io, ref p);
             cmd = Protocol.ModbusStrToByte(p.cmd);
             Assert.Equal((short)ErrorCode.IsRejected, IOAPI.doModbusCmd(io, p, (short)cmd.Length, cmd, ref rLen, rBuff, ref rTimes));
