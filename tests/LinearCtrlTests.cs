@@ -75,8 +75,11 @@ namespace Tests
             }
             module.holdings[896] = 1;
             io.module.autoConfig = true;
+            // A model ID with a suffix still shows the second channel that is read and written.
+            io.module.ID = "87016P";
             using (Open(io, new byte[] { 1, 1 }, out panel))
             {
+                Assert.True(Field<TextBox>(panel, "txtSourceLow1").Visible);
                 Assert.True(Field<CheckBox>(panel, "ckLinearMap").Checked);
                 Assert.False(Field<CheckBox>(panel, "ckLinearMap").Enabled);
                 Assert.False(Field<Button>(panel, "btnConfigLinear").Enabled);
@@ -135,7 +138,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ATypeChangeResetsTheChannelAndTheOnesAfterIt()
+        public void ATypeChangeResetsOnlyThatChannel()
         {
             LinearCtrl panel;
             ModuleStandIn module = Module("87016", false, 1, new float[] { -1, 1, -1, 1, -2, 2, -2, 2 });
@@ -146,10 +149,13 @@ namespace Tests
                 Assert.Equal(new[] { "-001.000", "+001.000", "-001.000", "+001.000" }, Row(panel, 0));
                 panel.UpdateLinearMap(new byte[] { 2, 1 });
                 Assert.Equal(new[] { "-100", "100", "-100", "100" }, Row(panel, 0));
-                Assert.Equal(new[] { "-50", "50", "-50", "50" }, Row(panel, 1));
-                Assert.Equal("[a,b] must between [-50.0, 50.0] mV", Field<Label>(panel, "lbLinearCh1").Text);
+                Assert.Equal(new[] { "-002.000", "+002.000", "-002.000", "+002.000" }, Row(panel, 1));
                 Assert.Equal(-100, module.linearMap[0, 0]);
-                Assert.Equal(50, module.linearMap[1, 3]);
+                Assert.Equal(2, module.linearMap[1, 3]);
+                panel.UpdateLinearMap(new byte[] { 2, 3 });
+                Assert.Equal(new[] { "-100", "100", "-100", "100" }, Row(panel, 0));
+                Assert.Equal("[a,b] must between [-500.0, 500.0] mV", Field<Label>(panel, "lbLinearCh1").Text);
+                Assert.Equal(500, module.linearMap[1, 3]);
             }
             module.Stop();
         }
