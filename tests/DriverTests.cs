@@ -13,7 +13,7 @@ namespace Tests
             short firmware = 0;
             pac8017HW.Init(1);
             Assert.Equal(0x0100, pac8017HW.LibVersion());
-            Assert.Equal("Dec 13 2026\0\0\0\0\0", pac8017HW.LibDate());
+            Assert.Equal("Dec 13 2026".PadRight(32, '\0'), pac8017HW.LibDate());
             Assert.Equal(0, pac8017HW.FirmwareVersion(1, ref firmware));
             Assert.Equal(0x0102, firmware);
         }

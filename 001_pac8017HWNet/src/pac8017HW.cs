@@ -137,7 +137,7 @@ namespace pac8017HWNet
         {
             // Bytes above 0x7F turn into '?' under ASCII decoding. Trailing zero bytes are kept as
             // '\0' characters, not trimmed.
-            return Encoding.Unicode.GetString(Encoding.Convert(Encoding.ASCII, Encoding.Unicode, b), 0, b.Length);
+            return Encoding.Unicode.GetString(Encoding.Convert(Encoding.ASCII, Encoding.Unicode, b));
         }
 
         public static string Arr2Str(byte[] buffer)
