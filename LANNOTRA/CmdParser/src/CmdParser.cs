@@ -1163,7 +1163,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = "$" + String.Format("{0:X2}", io.netAddress) + "F";
-                string rec = String.Empty;
                 p.cmd = outStr;
             }
             else
@@ -1183,7 +1182,6 @@ namespace LANNOTRA
         public static void GetINIPinCmd(CIO io, ref CmdDebug p)
         {
             string outStr = string.Empty;
-            string rec = string.Empty;
             if (io.module.moduleType == -1 )
             {
                 // Remote links use the fixed address 00 in place of netAddress. The format string
@@ -1199,7 +1197,6 @@ namespace LANNOTRA
         public static void GetModuleProtocolCmd(CIO io, ref CmdDebug p)
         {
             string outStr = string.Empty;
-            string rec = string.Empty;
             if (io.module.moduleType == -1)
             {
                 if (io.isRemote)
@@ -1216,7 +1213,6 @@ namespace LANNOTRA
         public static void GetModuleConfigCmd(CIO io, ref CmdDebug p)
         {
             string outStr = string.Empty;
-            string rec = string.Empty;
             outStr = string.Format("${0:X2}2", io.netAddress);
             p.cmd = outStr;
         }
@@ -1247,7 +1243,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     // The ASCII mask width follows the channel count. Up to 8 channels use 2 hex
@@ -1334,7 +1329,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     if (io.module.ID == "87016")
@@ -1367,7 +1361,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     // For 3 to 16 channels, the channel is one hex digit. Above 16 it takes two,
@@ -1415,7 +1408,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     outStr = "#" + String.Format("{0:X2}", io.netAddress);
@@ -1441,7 +1433,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                     outStr = string.Format("${0:X2}3", io.netAddress);// Not Use io.slotLocate + 1;
                 else
@@ -1470,7 +1461,6 @@ namespace LANNOTRA
                 case -1:
                 case 0: // ICP-DAS
                     string outStr = string.Empty;
-                    string rec = string.Empty;
                     if (io.module.moduleType == -1)
                     {
                         if (output >= 0)
@@ -1508,7 +1498,6 @@ namespace LANNOTRA
                 if (io.useProtocol < 1)
                 {
                     string outStr = string.Empty;
-                    string rec = string.Empty;
                     if (io.module.moduleType == -1)
                     {
                         // The hex width grows with the port size. Up to 4 bits take one digit, up
@@ -1554,12 +1543,9 @@ namespace LANNOTRA
         public static void WriteDOBitCmd(CIO io, ref CmdDebug p, int chIndex) // Write 1 DO Data 
         {
             int setValue = 1;
-            short readbytes = 0;
-            readbytes = DIOProtocol.toByte(io.module.doCh);
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     if (chIndex < (short)8)
@@ -1597,8 +1583,6 @@ namespace LANNOTRA
         public static void SetAI_DOOutputCmd(CIO io, ref CmdDebug p, int ch)
         {
             short setValue = 0;
-            short readbytes = 0;
-            readbytes = DIOProtocol.toByte(io.module.doCh);
             switch (io.useProtocol)
             {
                 case -1:
@@ -1606,7 +1590,6 @@ namespace LANNOTRA
                     if (io.module.moduleType == -1)
                     {
                         string outStr = string.Empty;
-                        string rec = string.Empty;
                         // This inner test repeats the outer one, so only the plain "@AADO" form is
                         // ever built.
                         if (io.module.moduleType == -1)
@@ -1641,15 +1624,10 @@ namespace LANNOTRA
 
         public static void ReadDOCmd(CIO io, ref CmdDebug p)
         {
-            short rBytes = 0;
-            rBytes = DIOProtocol.toByte(io.module.doCh);
-            if (io.module.doCh < 8)
-                rBytes = 1;
             if (io.useProtocol < 1)
             {
 
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     if (io.module.ID == "WDT03")
@@ -1673,18 +1651,9 @@ namespace LANNOTRA
         // Read 1 DI only 
         public static void ReadDICmd(CIO io, ref CmdDebug p)
         {
-            short wBytes = 0;
-            short rBytes = 0;
-            rBytes = DIOProtocol.toByte(io.module.doCh);
-            if (io.module.doCh < 8 && io.module.doCh > 0)
-                rBytes = 1;
-            wBytes = DIOProtocol.toByte(io.module.diCh);
-            if (io.module.diCh < 8 && io.module.diCh > 0)
-                wBytes = 1;
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     if (io.module.ID == "WDT03")
@@ -1719,7 +1688,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     if (io.module.diCh <= 16)
@@ -1780,7 +1748,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     if (io.module.diCh <= 16)
@@ -1842,14 +1809,9 @@ namespace LANNOTRA
         public static void ReadDILatchCmd(CIO io, ref CmdDebug p, int HiLo)
         {
             ushort addr = 0;
-            short wBytes = 0;
-            short rBytes = 0;
-            rBytes = DIOProtocol.toByte(io.module.doCh);
-            wBytes = DIOProtocol.toByte(io.module.diCh);
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     outStr = string.Format("${0:X2}L{1}", io.netAddress, HiLo);
@@ -1885,7 +1847,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     outStr = string.Format("${0:X2}C", io.netAddress);
@@ -1923,7 +1884,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     // Substring(0, 1) throws ArgumentOutOfRangeException on an empty ID.
@@ -2165,7 +2125,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     if (io.module.ID.Substring(0, 1) == "X") // X Module , only for 8024x
@@ -2389,10 +2348,6 @@ namespace LANNOTRA
         /// </summary>
         public static void Write_AOHexCmdALL(CIO io, ref CmdDebug p)
         {
-            float value = 0;
-            short setVal = 0;
-            string wVal = string.Empty;
-            short unit = 0;
             if (io.useProtocol < 1)
             {
             }
@@ -2417,7 +2372,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType < 0)
                 {
                     if (io.module.aiCh > 0 && io.module.ID != "87026P" && io.module.ID != "Z2026" && io.module.ID != "ZT-2026" && io.module.ID.Substring(0, 1) != "X")
@@ -2447,9 +2401,7 @@ namespace LANNOTRA
             }
             else
             {
-                ushort regType = 0;
                 ushort regAddress = 0;
-                short regCount = 3;
                 if (io.module.aiCh > 0)
                 {
                     regAddress = 32;
@@ -2468,14 +2420,10 @@ namespace LANNOTRA
         /// </summary>
         public static void Read_LastAOCmd(CIO io, ref CmdDebug p, short chIndex) // may Read DO , not AO 
         {
-            short wBytes = 0;
-            short rBytes = 0;
-            string sv = string.Empty;
             p.cmdType = -1;
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType < 0)
                 {
                     if (io.module.aoCh == 1)
@@ -2494,7 +2442,6 @@ namespace LANNOTRA
             }
             else
             {
-                short coiltype = 3;
                 ushort regAddress = (ushort)chIndex;
                 ModUtil.toModReadRegistersCmd(io, ref p, 3, regAddress, 1);
             }
@@ -2511,7 +2458,6 @@ namespace LANNOTRA
             }
             else
             {
-                short coiltype = 3;
                 ushort regAddress = 0;
                 if (io.module.aiCh > 0)
                 {
@@ -2530,14 +2476,12 @@ namespace LANNOTRA
         /// </summary>
         public static void Read_LastAOCmdALL(CIO io, ref CmdDebug p) // may Read DO , not AO 
         {
-            short rBytes = 0;
             p.cmdType = -1;
             if (io.useProtocol < 1)
             {
             }
             else
             {
-                short coiltype = 3;
                 ushort regAddress = 0;
                 ModUtil.toModReadRegistersCmd(io, ref p, 3, regAddress, io.module.aoCh);
             }
@@ -2552,7 +2496,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 outStr = string.Format("~{0:X2}2", io.netAddress);
                 p.cmd = outStr;
             }
@@ -2583,7 +2526,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 outStr = string.Format("~{0:X2}0", io.netAddress);
                 p.cmd = outStr;
             }
@@ -2602,7 +2544,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 outStr = string.Format("~{0:X2}1", io.netAddress);
                 p.cmd = outStr;
             }
@@ -2622,7 +2563,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 outStr = string.Format("~**", io.netAddress);
                 p.cmd = outStr;
             }
@@ -2642,7 +2582,6 @@ namespace LANNOTRA
                     if (io.module.moduleType == -1)
                     {
                         string outStr = string.Empty;
-                        string rec = string.Empty;
                         if (io.module.moduleType == -1)
                         {
                             outStr = string.Format("${0:X2}C{1:X1}D{2:00.0}", io.netAddress, chIndex, output);
@@ -2663,7 +2602,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     outStr = string.Format("${0:X2}C{1:X1}D", io.netAddress, chIndex);
@@ -2692,7 +2630,6 @@ namespace LANNOTRA
                     if (io.module.moduleType == -1)
                     {
                         string outStr = string.Empty;
-                        string rec = string.Empty;
                         if (io.module.moduleType == -1)
                         {
                             outStr = string.Format("${0:X2}C{1:X1}F{2:000000}", io.netAddress, chIndex, output);
@@ -2713,7 +2650,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     outStr = string.Format("${0:X2}C{1:X1}F", io.netAddress, chIndex);
@@ -2741,7 +2677,6 @@ namespace LANNOTRA
                     if (io.module.moduleType == -1)
                     {
                         string outStr = string.Empty;
-                        string rec = string.Empty;
                         if (io.module.moduleType == -1)
                         {
                             outStr = string.Format("${0:X2}C{1:X1}P{2:X4}", io.netAddress, chIndex, output);
@@ -2762,7 +2697,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     outStr = string.Format("${0:X2}C{1:X1}P", io.netAddress, chIndex);
@@ -2786,7 +2720,6 @@ namespace LANNOTRA
                     if (io.module.moduleType == -1)
                     {
                         string outStr = string.Empty;
-                        string rec = string.Empty;
                         if (io.module.moduleType == -1)
                         {
                             outStr = string.Format("@{0:X2}DO{1:X2}", io.netAddress, enStatus);
@@ -2818,7 +2751,6 @@ namespace LANNOTRA
                     if (io.module.moduleType == -1)
                     {
                         string outStr = string.Empty;
-                        string rec = string.Empty;
                         if (io.module.moduleType == -1)
                         {
                             outStr = string.Format("${0:X2}Y{1:X1}", io.netAddress, enStatus);
@@ -2846,7 +2778,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     outStr = string.Format("@{0:X2}DI", io.netAddress);
@@ -2885,7 +2816,6 @@ namespace LANNOTRA
                     if (io.module.moduleType == -1)
                     {
                         string outStr = string.Empty;
-                        string rec = string.Empty;
                         if (io.module.moduleType == -1)
                         {
                             if (io.module.ID == "7011")
@@ -2991,7 +2921,6 @@ namespace LANNOTRA
                 case -1:
                 case 0: // ICP-DAS
                     string outStr = string.Empty;
-                    string rec = string.Empty;
                     if (io.module.moduleType == -1)
                     {
                         outStr = string.Format("#{0:X2}", io.netAddress);
@@ -3301,7 +3230,6 @@ namespace LANNOTRA
             if (io.useProtocol < 1)
             {
                 string outStr = string.Empty;
-                string rec = string.Empty;
                 if (io.module.moduleType == -1)
                 {
                     outStr = "#" + String.Format("{0:X2}", io.netAddress) + String.Format("{0:X1}", chIndex);
@@ -3332,7 +3260,6 @@ namespace LANNOTRA
                     if (io.module.moduleType == -1)
                     {
                         string outStr = string.Empty;
-                        string rec = string.Empty;
                         // This inner test repeats the outer one, so the slot form below is never
                         // built.
                         if (io.module.moduleType == -1)
@@ -3349,7 +3276,6 @@ namespace LANNOTRA
                 case 1: // Modbus
                 case 3:
                     ushort regAddress = 0;
-                    short cType = 5;
                     if (io.module.ID.IndexOf("7088") >= 0)
                         regAddress = (ushort)(64 + (byte)chIndex);
                     else if (io.module.ID == "7084")
