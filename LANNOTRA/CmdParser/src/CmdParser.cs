@@ -1548,15 +1548,15 @@ namespace LANNOTRA
                 string outStr = string.Empty;
                 if (io.module.moduleType == -1)
                 {
-                    if (chIndex < (short)8)
+                    if (chIndex < 8)
                         outStr = string.Format("#{0:X2}A{1:X1}{2:X2}", io.netAddress, chIndex, setValue);
-                    else if (chIndex >= (short)8 && chIndex < (short)16)
+                    else if (chIndex >= 8 && chIndex < 16)
                         outStr = string.Format("#{0:X2}B{1:X1}{2:X2}", io.netAddress, chIndex - 8, setValue);
-                    else if (chIndex >= (short)16 && chIndex < (short)24)
+                    else if (chIndex >= 16 && chIndex < 24)
                         outStr = string.Format("#{0:X2}C{1:X1}{2:X2}", io.netAddress, chIndex - 16, setValue);
-                    else if (chIndex >= (short)24 && chIndex < (short)32)
+                    else if (chIndex >= 24 && chIndex < 32)
                         outStr = string.Format("#{0:X2}D{1:X1}{2:X2}", io.netAddress, chIndex - 24, setValue);
-                    else if (chIndex >= (short)32)
+                    else if (chIndex >= 32)
                         outStr = string.Format("#{0:X2}SC{1:X3}{2:X1}", io.netAddress, chIndex, setValue);
                 }
                 else
@@ -1574,7 +1574,7 @@ namespace LANNOTRA
             else
             {
                 // Modbus writes the single coil at the channel index.
-                if (setValue == (short)1)
+                if (setValue == 1)
                     ModUtil.toModWriteSingleCoilCmd(io, ref p, (ushort)chIndex, true);
                 else
                     ModUtil.toModWriteSingleCoilCmd(io, ref p, (ushort)chIndex, false);
@@ -2800,7 +2800,7 @@ namespace LANNOTRA
         public static void GetPWMDI(CIO io, ref CmdDebug p)
         {
             ushort regAddress = 32;
-            ModUtil.toModReadCoilsCmd(io, ref p, 1, regAddress, (short)io.module.pwmCh);
+            ModUtil.toModReadCoilsCmd(io, ref p, 1, regAddress, io.module.pwmCh);
         }   
 
         /// <summary>
@@ -3287,7 +3287,7 @@ namespace LANNOTRA
                         regAddress = (ushort)(132 + (byte)chIndex);
                     }
 
-                    ModUtil.toModWriteSingleCoilCmd(io, ref p, (ushort)regAddress, true);
+                    ModUtil.toModWriteSingleCoilCmd(io, ref p, regAddress, true);
                     break;
             }
         }
