@@ -1173,7 +1173,7 @@ namespace LANNOTRA
                     p.cmd = String.Format(":{0:X2}4620", (io.netAddress & 0xff));
             }
             
-            return 0;
+            return (short)ErrorCode.NoError;
         }
 
         /// <summary>
